@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ConnectButton : MonoBehaviour {
+
+	void OnMouseDown () {
+		AbstractActionClient.instance.Connect();
+	}
+}
