@@ -1,6 +1,7 @@
 // Stand-in for Photon's game server: a relay on loopback that keeps rooms, their players and properties,
 // passes events, networked objects and view updates to the other players of a room, and refuses clients
 // past its maximum. The master client of a room is its lowest actor number, as each client works out.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -59,7 +60,7 @@ public class PhotonServer
                 }
             }
         }
-        catch (SocketException) { }
+        catch (Exception) { }
     }
 
     public void Stop()

@@ -107,7 +107,6 @@ namespace UnityEngine
         Dictionary<string, int> parameters;
         public int GetInteger(string name) => parameters != null && parameters.TryGetValue(name, out int v) ? v : 0;
         public void SetInteger(string name, int value) => (parameters ??= new Dictionary<string, int>())[name] = value;
-        public IEnumerable<KeyValuePair<string, int>> integers => parameters ?? new Dictionary<string, int>();
     }
 
     // Plays for length seconds from the time its object becomes active.
