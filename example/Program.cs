@@ -2,7 +2,6 @@
 // stand-in; `play [script]` loads scene 0, steps frames of 0.02 s paced in real time and takes input
 // commands from the script, or from standard input.
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
@@ -116,7 +115,7 @@ public static class Program
             }
             catch (TargetInvocationException) { continue; }
             if (UnityEngine.Object.Serialized(value?.GetType())) Print(prefix + member.Name + ".", value);
-            else Console.WriteLine(prefix + member.Name + " = " + (value is IEnumerable e && !(value is string) ? "[" + string.Join(", ", e.Cast<object>()) + "]" : value));
+            else Console.WriteLine(prefix + member.Name + " = " + (value is Array a ? "[" + string.Join(", ", a.Cast<object>()) + "]" : value));
         }
     }
 }
