@@ -119,9 +119,7 @@ public class Jobs : Play
     [Fact]
     public void ShootAndReload()
     {
-        Spawn();
-        int bob = Other("bob", out var peer);
-        Enter(peer, bob);
+        int bob = Opponent(out var peer);
         Input.axes["Fire1"] = 1;
         var hit = (Hashtable)Event(peer, 1)[2];
         Assert.Equal(bob, hit["p"]);
@@ -324,9 +322,7 @@ public class Jobs : Play
     [Fact]
     public void EffectAndSoundCleanUp()
     {
-        Spawn();
-        int bob = Other("bob", out var peer);
-        Enter(peer, bob);
+        Opponent(out var peer);
         Input.axes["Fire1"] = 1;
         Event(peer, 1);
         Input.axes["Fire1"] = 0;

@@ -114,6 +114,15 @@ public abstract class Play : IDisposable
 
     protected static object[] Event(NetworkingPeer peer, byte code) => Next(peer, "event", m => (byte)m[1] == code);
     protected static void Raise(NetworkingPeer peer, byte code, Hashtable content) => peer.Send("event", code, content);
+    // The local player spawned with another player standing at the spawn point; returns its actor number.
+    protected int Opponent(out NetworkingPeer peer)
+    {
+        Spawn();
+        int id = Other("bob", out peer);
+        Enter(peer, id);
+        return id;
+    }
+
     // Another player's object at the spawn point; returns the local copy.
     protected static Transform Enter(NetworkingPeer peer, int owner)
     {

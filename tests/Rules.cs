@@ -9,9 +9,7 @@ public class Rules : Play
     [Fact]
     public void ReloadAfterAttackBeforeReloadShotsStopsFiringUntilDone()
     {
-        Spawn();
-        int bob = Other("bob", out var peer);
-        Enter(peer, bob);
+        Opponent(out var peer);
         Controller.weapon.attackBeforeReload = 3;
         Input.axes["Fire1"] = 1;
         Frames(1);

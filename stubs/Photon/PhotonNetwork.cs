@@ -119,7 +119,7 @@ public static class PhotonNetwork
     static float nextSerialize;
 
     public static bool connected => peer != null;
-    public static bool connectedAndReady => peer != null;
+    public static bool connectedAndReady => connected;
     public static bool isMasterClient => room != null && room.players.Min(p => p.ID) == player.ID;
     public static PhotonPlayer[] playerList => room == null ? new[] { player } : room.players.ToArray();
 
@@ -251,8 +251,9 @@ public static class PhotonNetwork
                 Callback("OnPhotonCustomRoomPropertiesChanged", m[1]);
                 break;
             case "playerprops":
-                Player(m[1]).customProperties.Merge((Hashtable)m[2]);
-                Callback("OnPhotonPlayerPropertiesChanged", new[] { Player(m[1]), m[2] });
+                var changed = Player(m[1]);
+                changed.customProperties.Merge((Hashtable)m[2]);
+                Callback("OnPhotonPlayerPropertiesChanged", new[] { changed, m[2] });
                 break;
             case "event": OnEventCall?.Invoke((byte)m[1], m[2], (int)m[3]); break;
             case "inst":
@@ -260,7 +261,8 @@ public static class PhotonNetwork
                     new Quaternion((float)m[7], (float)m[8], (float)m[9], (float)m[10]));
                 break;
             case "destroy":
-                if (View(m[1]) != null) Object.Destroy(View(m[1]).gameObject);
+                var destroyed = View(m[1]);
+                if (destroyed != null) Object.Destroy(destroyed.gameObject);
                 break;
             case "view":
                 var stream = new PhotonStream();
