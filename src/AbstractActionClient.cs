@@ -6,6 +6,7 @@ public class AbstractActionClient : MonoBehaviour {
     public ActionClientConfig config;
     public RoomOptions options;
     private float timer = 0;
+    private bool connectWhenDisconnected = false;
     [System.NonSerialized]
     public DisconnectCause lastDisconnectCause = DisconnectCause.Exception;
 
@@ -75,11 +76,13 @@ public class AbstractActionClient : MonoBehaviour {
 
     public void Connect()
     {
-        // Any existing connection is dropped first, and the local score and deaths start again
-        // from zero.
+        // Any existing connection is dropped first, and the connect waits until it has closed. The
+        // local score and deaths start again from zero.
         if (PhotonNetwork.connected)
         {
+            connectWhenDisconnected = true;
             PhotonNetwork.Disconnect();
+            return;
         }
         if (PlayerController.instance != null)
         {
@@ -233,6 +236,12 @@ public class AbstractActionClient : MonoBehaviour {
 
     protected void OnDisconnectedFromPhoton()
     {
+        if (connectWhenDisconnected)
+        {
+            connectWhenDisconnected = false;
+            Connect();
+            return;
+        }
         setCurrentBehaviour(behaviourDisconnected);
     }
 

@@ -42,7 +42,7 @@ public class CameraFollower : MonoBehaviour {
 		
 		targetPostion.y-=deltaLook.y*0.1f;
 		
-		if(PlayerController.instance.getCurrentAnimator().GetInteger("currentLower")==7){
+		if(PlayerController.instance!=null && PlayerController.instance.getCurrentAnimator().GetInteger("currentLower")==7){
 			targetPostion.y-=0.8f;
 		}
 		
@@ -50,7 +50,7 @@ public class CameraFollower : MonoBehaviour {
 		
 		if(Physics.Raycast(whoToFollow.transform.position,direction,out info,deltaPosition.magnitude,maskOfRayCast)){
 			targetPostion=info.point+direction*-0.1f;
-			if(PlayerController.instance.getCurrentAnimator().GetInteger("currentLower")==7){
+			if(PlayerController.instance!=null && PlayerController.instance.getCurrentAnimator().GetInteger("currentLower")==7){
 				targetPostion+=addOnTargetIfColliedWithSomething*0.5f;
 			}else{
 				targetPostion+=addOnTargetIfColliedWithSomething;

@@ -52,6 +52,7 @@ public class Chat : MonoBehaviour
 		if(Input.GetKeyUp(KeyCode.Escape)){
 			if(chatinput.activeSelf){
 				OnSubmitEnter();
+				nextEnterIgnore=false;
 			}
 		}
 		

@@ -66,8 +66,7 @@ public class Jobs : Play
         Assert.Equal(name, PhotonNetwork.player.customProperties["name"]);
         Assert.Equal(name, ((Hashtable)Next(bob, "playerprops")[2])["name"]);
         Command("type \\n");
-        Frames(0.02f);
-        Assert.True(Active("Connecting"));
+        Until(() => Active("Connecting"));
     }
 
     [Fact]

@@ -38,6 +38,7 @@ public abstract class Play : IDisposable
     public void Dispose()
     {
         if (PhotonNetwork.connected) PhotonNetwork.Disconnect();
+        Engine.Step();
         PhotonNetwork.OnEventCall = null;
         peers.ForEach(p => p.Close());
         server.Stop();

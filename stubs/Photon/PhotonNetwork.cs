@@ -117,14 +117,17 @@ public static class PhotonNetwork
     static PhotonHandler handler;
     static int lastViewId;
     static float nextSerialize;
+    static bool disconnecting;
 
     public static bool connected => peer != null;
     public static bool connectedAndReady => connected;
     public static bool isMasterClient => room != null && room.players.Min(p => p.ID) == player.ID;
     public static PhotonPlayer[] playerList => room == null ? new[] { player } : room.players.ToArray();
 
+    // Refused while a disconnect is still in progress, as the library connects only from the disconnected state.
     public static bool ConnectUsingSettings(string gameVersion)
     {
+        if (disconnecting) return false;
         if (handler == null)
         {
             handler = new GameObject("PhotonMono").AddComponent<PhotonHandler>();
@@ -135,12 +138,13 @@ public static class PhotonNetwork
         return true;
     }
 
-    // Leaves the room, closes the connection and tells the scripts at once.
+    // Leaves the room and closes the connection; the disconnect completes, and the scripts are told, at the
+    // next service.
     public static void Disconnect()
     {
         peer.Close();
         Closed();
-        Callback("OnDisconnectedFromPhoton");
+        disconnecting = true;
     }
 
     static void Closed()
@@ -200,6 +204,11 @@ public static class PhotonNetwork
     internal static void Service()
     {
         while (peer != null && peer.received.TryDequeue(out object[] m)) Handle(m);
+        if (disconnecting)
+        {
+            disconnecting = false;
+            Callback("OnDisconnectedFromPhoton");
+        }
         if (room == null || Time.time < nextSerialize) return;
         nextSerialize = Time.time + 1f / sendRateOnSerialize;
         foreach (PhotonView view in Object.FindObjectsOfType(typeof(PhotonView)))
