@@ -37,8 +37,11 @@ public abstract class Play : IDisposable
 
     public void Dispose()
     {
-        if (PhotonNetwork.connected) PhotonNetwork.Disconnect();
-        Engine.Step();
+        if (PhotonNetwork.connected)
+        {
+            PhotonNetwork.Disconnect();
+            Engine.Step();
+        }
         PhotonNetwork.OnEventCall = null;
         peers.ForEach(p => p.Close());
         server.Stop();
