@@ -300,19 +300,19 @@ public class AbstractActionClient : MonoBehaviour {
     /// </summary>
     protected void EventHandler(byte eventCode, object content, int senderId)
     {
-        if (eventCode == 1)
+        if (eventCode == ActionClientEvent.PLAYER_DAMAGED)
         {
             currentBehaviour.SendMessage("OnPlayerDamaged", new ActionClientEvent(eventCode,content,senderId),SendMessageOptions.DontRequireReceiver);
         }
-        else if (eventCode == 2)
+        else if (eventCode == ActionClientEvent.PLAYER_DEAD)
         {
             currentBehaviour.SendMessage("OnPlayerDied", new ActionClientEvent(eventCode, content, senderId), SendMessageOptions.DontRequireReceiver);
         }
-        else if (eventCode == 3)
+        else if (eventCode == ActionClientEvent.PLAYER_SCORE)
         {
             currentBehaviour.SendMessage("OnPlayerScore", new ActionClientEvent(eventCode, content, senderId), SendMessageOptions.DontRequireReceiver);
         }
-        else if(eventCode == 4)
+        else if(eventCode == ActionClientEvent.PLAYER_MESSAGE)
         {
             currentBehaviour.SendMessage("OnPlayerMessage", new ActionClientEvent(eventCode, content, senderId), SendMessageOptions.DontRequireReceiver);
         }
@@ -323,7 +323,7 @@ public class AbstractActionClient : MonoBehaviour {
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash["s"] = (int)score;
         hash["d"] = (int)deaths;
-        PhotonNetwork.RaiseEvent(3, hash, true, RaiseEventOptions.Default);
+        PhotonNetwork.RaiseEvent(ActionClientEvent.PLAYER_SCORE, hash, true, RaiseEventOptions.Default);
     }
 
     public void damagePlayer(int damagedPlayer,int damage)
@@ -331,7 +331,7 @@ public class AbstractActionClient : MonoBehaviour {
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash.Add("p", damagedPlayer);
         hash.Add("d", damage);
-        PhotonNetwork.RaiseEvent(1, hash, true, RaiseEventOptions.Default);
+        PhotonNetwork.RaiseEvent(ActionClientEvent.PLAYER_DAMAGED, hash, true, RaiseEventOptions.Default);
 
     }
 
@@ -343,7 +343,7 @@ public class AbstractActionClient : MonoBehaviour {
         PlayerController.instance.myCurrentDeaths++;
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash.Add("p", playerWhoKilledMe);
-        PhotonNetwork.RaiseEvent(2, hash, true, RaiseEventOptions.Default);
+        PhotonNetwork.RaiseEvent(ActionClientEvent.PLAYER_DEAD, hash, true, RaiseEventOptions.Default);
     }
 
     public void sendChatMessage(string message)
@@ -353,7 +353,7 @@ public class AbstractActionClient : MonoBehaviour {
         Chat.messages.Add(getPlayerName (PhotonNetwork.player.ID) + ": " + message);
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
         hash.Add("m", message);
-        PhotonNetwork.RaiseEvent(4, hash, true, RaiseEventOptions.Default);
+        PhotonNetwork.RaiseEvent(ActionClientEvent.PLAYER_MESSAGE, hash, true, RaiseEventOptions.Default);
     }
 
     #endregion
