@@ -184,7 +184,7 @@ public class AbstractActionClient : MonoBehaviour {
         options.cleanupCacheOnLeave = true;
         options.customRoomProperties = new ExitGames.Client.Photon.Hashtable();
         // Stored in seconds: 5 minutes gives 300.
-        options.customRoomProperties.Add("timeleft", (int)(config.minutesToEnd * (60)));
+        options.customRoomProperties.Add("timeleft", config.minutesToEnd * 60);
     }
 
     #endregion
@@ -321,8 +321,8 @@ public class AbstractActionClient : MonoBehaviour {
     public void sendPlayerScore(int score,int deaths)
     {
         ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
-        hash["s"] = (int)score;
-        hash["d"] = (int)deaths;
+        hash["s"] = score;
+        hash["d"] = deaths;
         PhotonNetwork.RaiseEvent(ActionClientEvent.PLAYER_SCORE, hash, true, RaiseEventOptions.Default);
     }
 
